@@ -4,8 +4,8 @@ using System.Drawing.Printing;
 using System.Drawing.Text;
 using System.Globalization;
 using System.Windows.Forms;
-using BraveRia;
-using BraveRia.Schema.SD;
+using SaiNode;
+using SaiNode.Schema.SD;
 
 namespace WelraVex
 {

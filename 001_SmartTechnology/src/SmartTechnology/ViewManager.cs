@@ -11,7 +11,7 @@ using Zalvazo;
 using Zalvazo.CustomArgs;
 using Zalvazo.DeviceSeeds;
 using Zalvazo.Interfaces;
-using Zalvazo.ProfileControl;
+using ProfileEvents = Zalvazo.ProfileEvents;
 using Zalvazo.ProfileEditorControl;
 using Zalvazo.ProfileEvents;
 using SaiNode.Schema.SD;
@@ -233,8 +233,8 @@ internal class ViewManager
         
         LoadViewsStatus();
 
-        m_controller          = ProfileParts.Instance.Controller;
-        m_profile             = ProfileParts.Instance.Profile;
+        m_controller          = ProfileDoc.Instance.Profile.CurrentController;
+        m_profile             = ProfileDoc.Instance.Profile.CurrentProfile;
         m_isSetup             = true;
     }
 

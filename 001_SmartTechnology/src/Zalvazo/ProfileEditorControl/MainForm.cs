@@ -11,17 +11,14 @@ namespace Zalvazo.ProfileEditorControl
 
 	using Microsoft.Win32;
 
-	using SaiClickPower;
 	using SaiClickPowerRadioFix;
 	using SaiDoc;
 	using SaiInplaceEdit;
 	using SaiNode;
 	using SaiNode.Schema.SD;
 	using SmartTechnology;
-	using TraceToFile;
 
 	using Zalvazo.CustomArgs;
-	using Zalvazo.CustomControls;
 	using Zalvazo.Devices;
 	using Zalvazo.DeviceSeeds;
 	using Zalvazo.Exceptions;

@@ -1,0 +1,25 @@
+namespace Zalvazo.ProfileEditorControl
+{
+	using SaiNode.Schema.SD;
+
+	/// <summary>
+	/// Answers questions about the shift states of the editor's current profile.
+	/// </summary>
+	public class ShiftStateManager
+	{
+		/// <summary>A shift state of the current profile has that button as its shift button.</summary>
+		public bool IsShiftButton(uint hid)
+		{
+			Profile profile = ProfileDoc.Instance.Profile.CurrentProfile;
+			if (profile == null || hid == 0)
+				return false;
+
+			foreach (ShiftState state in profile.ShiftStates)
+			{
+				if (state.ShiftButton == hid)
+					return true;
+			}
+			return false;
+		}
+	}
+}
