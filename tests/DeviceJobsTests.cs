@@ -83,7 +83,11 @@ public class DeviceJobsTests : IDisposable
     private static string SavedProfile(string name)
     {
         string path = Path.Combine(Ui.Root, "files", name + ".profile");
-        Ui.Run(() => ProfileDoc.Instance.Profile.Doc.File.Save(path));
+        Ui.Run(() =>
+        {
+            ProfileDoc.Instance.Profile.OnSavingDoc(path);
+            ProfileDoc.Instance.Profile.Doc.File.Save(path);
+        });
         return path;
     }
 

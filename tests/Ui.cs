@@ -25,17 +25,20 @@ internal static class Ui
         get { Start(); return m_editor; }
     }
 
-    public static void Start()
+    static Ui()
     {
-        if (m_host != null)
-            return;
-
         foreach (string folder in new[] { Path.Combine(Root, "home"), Devices, Path.Combine(Root, "files") })
         {
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
             Directory.CreateDirectory(folder);
         }
+    }
+
+    public static void Start()
+    {
+        if (m_host != null)
+            return;
 
         var ready = new ManualResetEvent(false);
         var thread = new Thread(() =>
