@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using Pr0fileEditorForms;
+using SaiNode;
+using SaiNode.Schema.SD;
+using Xunit;
+using Zalvazo.CustomArgs;
+using Zalvazo.DeviceSeeds;
+using Zalvazo.ProfileEditorControl;
+using Zalvazo.ProfileEvents;
+
+/// <summary>The profile document's jobs (new, open, save, delete), through the hosted editor.</summary>
+public class DocumentTests
+{
+	static readonly Guid PadGuid = new Guid("6d0c5a8e-1f43-4b7e-9a52-3c1d2e4f5a60");
+	static readonly string Folder = Path.Combine(Ui.Root, "files", "document");
+	static ProfileDoc Doc { get { return ProfileDoc.Instance.Profile; } }
+	static ProfileEventsClass Events { get { return (ProfileEventsClass)EventsInstance.Events; } }
+
+	/// <summary>As MainWindow does: the profiles folder, then the current seed, which starts an untitled profile.</summary>
+	public DocumentTests()
+	{
+		Ui.Run(() =>
+		{
+			Directory.CreateDirectory(Folder);
+			Doc.SetInitialDirectory(Folder);
+			Seeds.Instance.Add(new Seed(PadGuid, "Test pad", new Controller { new ControlList {
+				new ControlButton { Index = 0, Hid = 1, Name = "Fire", Latchable = true, Latched = true },
+				new ControlAxis { Index = 1, Hid = 48, Name = "Throttle" },
+				new ControlHat { Index = 2, Hid = 57, Name = "Hat", Way8 = true } } }));
+			int index = Seeds.Instance.Cast<Seed>().ToList().FindIndex(seed => seed.Guid == PadGuid);
+			if (Seeds.Instance.CurIndex == index)
+				Events.SeedChanged.Broadcast(new SeedChangedArgs(Seeds.Instance.CurSeed));
+			Seeds.Instance.CurIndex = index;
+		});
+	}
+
+	[Fact]
+	public void New_OffersToSaveChanges_YesSavesNoDiscardsCancelStops()
+	{
+		Ui.Run(() =>
+		{
+			Profile first = Doc.CurrentProfile;
+			Dirty();
+			Ui.Answer(form => Press(form, "Cancel"));
+			Click("m_toolStripButtonNew");
+			Assert.Same(first, Doc.CurrentProfile);
+			Assert.EndsWith(" *", Label());
+
+			Ui.Answer(form => Press(form, "No"));
+			Click("m_toolStripButtonNew");
+			Assert.NotSame(first, Doc.CurrentProfile);
+			Assert.Equal(Localize.LoadedProfile + ": " + Localize.Untitled, Label());
+			Assert.Equal(3, ((ControlList)Doc.CurrentController.FindChildRecursive(ControlList.StaticTag)).Controls.Cast<NodeControl>().Count());
+
+			Dirty();
+			Ui.Answer(form => { Ui.Answer(dialog => FileDialog(dialog, "kept")); Press(form, "Yes"); });
+			Click("m_toolStripButtonNew");
+			Assert.True(File.Exists(Path.Combine(Folder, "kept.profile")));
+			Assert.False(Doc.IsProfileLoaded);
+			Assert.Equal(Localize.LoadedProfile + ": " + Localize.Untitled, Label());
+		});
+	}
+
+	[Fact]
+	public void Open_LoadsTheChosenFileFromTheProfilesFolder()
+	{
+		File.WriteAllText(Path.Combine(Folder, "racing.profile"),
+			"<ProfileFile><Controller><ControlList><ControlButton Index=\"0\" Hid=\"1\" /></ControlList></Controller><Profile Name=\"racing\" /></ProfileFile>");
+		NewProfileDataArgs sent = null;
+		Events.NewProfileData.Register(args => sent = args);
+		Ui.Run(() =>
+		{
+			Ui.Answer(dialog => FileDialog(dialog, "racing.profile"));
+			Click("m_toolStripButtonOpen");
+		});
+		Assert.Equal(Path.Combine(Folder, "racing.profile"), Doc.Doc.Title.Path);
+		Assert.Equal("racing", sent.Profile.Name);
+		Assert.Same(Doc.CurrentController, sent.Controller);
+		Assert.Equal(Localize.LoadedProfile + ": racing", Label());
+	}
+
+	[Fact]
+	public void Save_UntitledAsksForName_UnsavedMark_ClosePromptCancelKeepsEditor()
+	{
+		Ui.Run(() =>
+		{
+			Dirty();
+			Assert.EndsWith(" *", Label());
+			Ui.Answer(dialog => FileDialog(dialog, "mine"));
+			Click("m_toolStripButtonSave");
+			Assert.True(File.Exists(Path.Combine(Folder, "mine.profile")));
+			Assert.Equal("mine", Doc.CurrentProfile.Name);
+			Assert.Equal(Localize.LoadedProfile + ": mine", Label());
+
+			Dirty();
+			Ui.Answer(form => Press(form, "Cancel"));
+			Assert.False(Ui.Editor.AskForClose());
+			Assert.True(Doc.IsDirty);
+		});
+	}
+
+	[Fact]
+	public void CancelledDialogs_ChangeNothing()
+	{
+		string kept = Path.Combine(Folder, "titled.profile");
+		Ui.Run(() =>
+		{
+			// Save of an untitled profile whose name is not given; so is the save that closing offers.
+			Dirty();
+			Ui.Answer(dialog => Press(dialog, "Cancel"));
+			Click("m_toolStripButtonSave");
+			Ui.Answer(form => { Ui.Answer(dialog => Press(dialog, "Cancel")); Press(form, "Yes"); });
+			Assert.False(Ui.Editor.AskForClose());
+			Assert.False(Doc.IsProfileLoaded);
+			Assert.True(Doc.IsDirty);
+
+			// Save As of a titled profile, cancelled.
+			Doc.Doc.File.Save(kept);
+			Dirty();
+			Ui.Answer(dialog => Press(dialog, "Cancel"));
+			Click("m_toolStripMenuItemSaveAs");
+			Assert.Equal(kept, Doc.Doc.Title.Path);
+			Assert.True(Doc.IsDirty);
+			Assert.Equal(Localize.LoadedProfile + ": titled *", Label());
+		});
+	}
+
+	[Fact]
+	public void XmlRoundTrip_KeepsControlsShiftStatesAndAssignments()
+	{
+		string path = Path.Combine(Folder, "roundtrip.profile");
+		Ui.Run(() =>
+		{
+			Doc.CurrentProfile.Add(new Commands { new Command { Id = "1", Name = "Boost" } });
+			Doc.CurrentProfile.Add(new ShiftState { Name = "Shifted", Command = "1", Fallback = "Normal", ShiftButton = 1 } );
+			((ShiftState)Doc.CurrentProfile.FindChildRecursive("ShiftState")).Add(new ControlButton { Index = 0, Command = "1" });
+			Doc.CurrentProfile.FindChildRecursive("ShiftState").Add(new ControlAxis { Index = 1, RoleType = PersistRole.EnumRoleType.Directional });
+			string controller = Xml(Doc.CurrentController), profile = Xml(Doc.CurrentProfile);
+
+			Doc.Doc.File.Save(path);
+			Click("m_toolStripButtonNew");
+			Doc.Doc.File.Open(path);
+			Assert.Equal(controller, Xml(Doc.CurrentController));
+			Assert.Equal(profile, Xml(Doc.CurrentProfile));
+		});
+	}
+
+	[Fact]
+	public void GenericViewButton_Saves_ToolbarTextsAndVisibility()
+	{
+		string path = Path.Combine(Folder, "generic.profile");
+		Ui.Run(() =>
+		{
+			Doc.Doc.File.Save(path);
+			File.Delete(path);
+			Events.GenericViewButton.Broadcast(new GenericViewButtonEventArgs(new Button { Tag = "System_Command_Save" }));
+			Assert.True(File.Exists(path));
+
+			Assert.Equal(Localize.ToolStrip_New, Item("m_toolStripButtonNew").Text);
+			Assert.Equal(Localize.ToolStrip_SaveAs, Item("m_toolStripMenuItemSaveAs").Text);
+			Events.ToolStripVisible.Broadcast(new ToolStripVisibleArgs(true));
+			Assert.True(Item("m_toolStripButtonNew").Owner.Visible);
+			Events.ToolStripVisible.Broadcast(new ToolStripVisibleArgs(false));
+			Assert.False(Item("m_toolStripButtonNew").Owner.Visible);
+		});
+	}
+
+	static void Dirty()
+	{
+		Events.ControlDataChange.Broadcast(new ControlDataChangeArgs());
+	}
+
+	static ToolStripItem Item(string name)
+	{
+		ToolStripItem[] items = Find<ToolStrip>(Ui.Editor, strip => true).Items.Find(name, false);
+		return items.Length > 0 ? items[0] : ((ToolStripSplitButton)Item("m_toolStripButtonSave")).DropDownItems[name];
+	}
+
+	static string Label()
+	{
+		return Item("toolStrip_ProfileName").Text;
+	}
+
+	static void Click(string name)
+	{
+		ToolStripItem item = Item(name);
+		if (item is ToolStripSplitButton)
+			((ToolStripSplitButton)item).PerformButtonClick();
+		else
+			item.PerformClick();
+	}
+
+	static void Press(Form form, string text)
+	{
+		Find<Button>(form, button => button.Text == text).PerformClick();
+	}
+
+	/// <summary>Mono's FileDialog form: types the name into its "File name:" box, then presses Open / Save.</summary>
+	static void FileDialog(Form dialog, string fileName)
+	{
+		Find<ComboBox>(dialog, box => box.DropDownStyle != ComboBoxStyle.DropDownList).Text = fileName;
+		((Button)dialog.AcceptButton).PerformClick();
+	}
+
+	static T Find<T>(Control root, Func<T, bool> match) where T : Control
+	{
+		foreach (Control child in root.Controls)
+		{
+			T found = (child as T != null && match((T)child)) ? (T)child : Find(child, match);
+			if (found != null)
+				return found;
+		}
+		return null;
+	}
+
+	static string Xml(Base node)
+	{
+		var text = new StringWriter();
+		using (XmlWriter writer = XmlWriter.Create(text))
+			node.Write(writer);
+		return text.ToString();
+	}
+}
