@@ -9,20 +9,23 @@ using SaiNode.Schema.SD;
 using Xunit;
 using Zalvazo.CustomArgs;
 using Zalvazo.DeviceSeeds;
+using Zalvazo.Devices;
 using Zalvazo.ProfileEditorControl;
 using Zalvazo.ProfileEvents;
 
 /// <summary>The profile document's jobs (new, open, save, delete), through the hosted editor.</summary>
-public class DocumentTests
+public class DocumentTests : IDisposable
 {
 	static readonly Guid PadGuid = new Guid("6d0c5a8e-1f43-4b7e-9a52-3c1d2e4f5a60");
 	static readonly string Folder = Path.Combine(Ui.Root, "files", "document");
 	static ProfileDoc Doc { get { return ProfileDoc.Instance.Profile; } }
 	static ProfileEventsClass Events { get { return (ProfileEventsClass)EventsInstance.Events; } }
+	readonly string m_devices = Environment.GetEnvironmentVariable("SMARTTECHNOLOGY_DEVICES");
 
 	/// <summary>As MainWindow does: the profiles folder, then the current seed, which starts an untitled profile.</summary>
 	public DocumentTests()
 	{
+		Environment.SetEnvironmentVariable("SMARTTECHNOLOGY_DEVICES", Ui.Devices);
 		Ui.Run(() =>
 		{
 			Directory.CreateDirectory(Folder);
@@ -36,6 +39,11 @@ public class DocumentTests
 				Events.SeedChanged.Broadcast(new SeedChangedArgs(Seeds.Instance.CurSeed));
 			Seeds.Instance.CurIndex = index;
 		});
+	}
+
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("SMARTTECHNOLOGY_DEVICES", m_devices);
 	}
 
 	[Fact]
@@ -100,6 +108,8 @@ public class DocumentTests
 			Ui.Answer(form => Press(form, "Cancel"));
 			Assert.False(Ui.Editor.AskForClose());
 			Assert.True(Doc.IsDirty);
+			Ui.Answer(form => Press(form, "No"));
+			Assert.True(Ui.Editor.AskForClose());
 		});
 	}
 
@@ -167,6 +177,59 @@ public class DocumentTests
 			Events.ToolStripVisible.Broadcast(new ToolStripVisibleArgs(false));
 			Assert.False(Item("m_toolStripButtonNew").Owner.Visible);
 		});
+	}
+
+	[Fact]
+	public void Delete_LoadedProfile_SavedThenANewOne_FileStartupEntryAndDriverCopyGone()
+	{
+		string path = Path.Combine(Folder, "gone.profile"), link = Path.Combine(Ui.Devices, "holding.xml");
+		Guid alias = Guid.NewGuid();
+		string startup = "none";
+		Ui.Run(() =>
+		{
+			Doc.Doc.File.Save(path);
+			Dirty();
+			Device(link, alias, path);
+			Zalvazo.Registry.SetStartupProfile(alias, path);
+			Events.Command_DeleteProfile.Broadcast(new DeleteProfileEventArgs(path));
+			Zalvazo.Registry.GetStartupProfile(alias, ref startup);
+		});
+		Assert.False(File.Exists(path));
+		Assert.Equal("none", startup);
+		Assert.Equal("", new TorontoDevice(link).Profile);
+		Assert.False(Doc.IsProfileLoaded);
+		Assert.Equal(Localize.LoadedProfile + ": " + Localize.Untitled, Label());
+		File.Delete(link);
+	}
+
+	[Fact]
+	public void DeviceConnected_OpensTheProfileItsDriverHolds_WhenNoneIsLoaded()
+	{
+		string loaded = Path.Combine(Folder, "loaded.profile"), held = Path.Combine(Folder, "held.profile");
+		string link = Path.Combine(Ui.Devices, "connected.xml");
+		Ui.Run(() =>
+		{
+			Doc.CurrentProfile.Name = "held";
+			Doc.Doc.File.Save(held);
+			Doc.Doc.File.Save(loaded);
+			Device(link, Guid.NewGuid(), held);
+			Events.DeviceChanged.Broadcast(new DeviceChangedArgs(new TorontoDevice(link)));
+			Assert.Equal(loaded, Doc.Doc.Title.Path);
+
+			Click("m_toolStripButtonNew");
+			Events.DeviceChanged.Broadcast(new DeviceChangedArgs(new TorontoDevice(link)));
+			Assert.Equal(held, Doc.Doc.Title.Path);
+			Assert.Equal(Localize.LoadedProfile + ": held", Label());
+			File.Delete(link);
+			Events.DeviceChanged.Broadcast(new DeviceChangedArgs(null));
+		});
+	}
+
+	/// <summary>Plugs in a simulated controller of the test pad's kind, its driver holding that profile.</summary>
+	static void Device(string link, Guid alias, string profile)
+	{
+		File.WriteAllText(link, "<Device Alias=\"" + alias + "\" Balias=\"" + PadGuid + "\" DriverVersion=\"1.0.0.0\" Profile=\"" + profile +
+			"\" CplMode=\"false\"><Button Hid=\"1\"/><Axis Hid=\"48\" Max=\"255\"/></Device>");
 	}
 
 	static void Dirty()
