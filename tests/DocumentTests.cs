@@ -145,10 +145,16 @@ public class DocumentTests : IDisposable
 		string path = Path.Combine(Folder, "roundtrip.profile");
 		Ui.Run(() =>
 		{
-			Doc.CurrentProfile.Add(new Commands { new Command { Id = "1", Name = "Boost" } });
-			Doc.CurrentProfile.Add(new ShiftState { Name = "Shifted", Command = "1", Fallback = "Normal", ShiftButton = 1 } );
-			((ShiftState)Doc.CurrentProfile.FindChildRecursive("ShiftState")).Add(new ControlButton { Index = 0, Command = "1" });
-			Doc.CurrentProfile.FindChildRecursive("ShiftState").Add(new ControlAxis { Index = 1, RoleType = PersistRole.EnumRoleType.Directional });
+			ShiftState state = new ShiftState { Name = "Shifted", Command = "1", Fallback = "Normal", ShiftButton = 1 };
+			ControlAxis axis = new ControlAxis { Index = 1, RoleType = PersistRole.EnumRoleType.Directional };
+			ControlHat hat = new ControlHat { Index = 2 };
+			axis.Add(new Directional { Sensitivity = 5, Up = "1", Down = "2" });
+			hat.Add(new Bands { new Band { Value = 1, Command = "2" } });
+			state.Add(new ControlButton { Index = 0, Command = "1" });
+			state.Add(axis);
+			state.Add(hat);
+			Doc.CurrentProfile.Add(new Commands { new Command { Id = "1", Name = "Boost" }, new Command { Id = "2", Name = "Brake" } });
+			Doc.CurrentProfile.Add(state);
 			string controller = Xml(Doc.CurrentController), profile = Xml(Doc.CurrentProfile);
 
 			Doc.Doc.File.Save(path);
@@ -156,6 +162,7 @@ public class DocumentTests : IDisposable
 			Doc.Doc.File.Open(path);
 			Assert.Equal(controller, Xml(Doc.CurrentController));
 			Assert.Equal(profile, Xml(Doc.CurrentProfile));
+			Assert.Equal(1u, Doc.CurrentProfile.ShiftStates.Single().ShiftButton);
 		});
 	}
 
