@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Drawing.Printing;
 using System.Text;
 using System.Xml;
@@ -6,7 +7,10 @@ using SaiNode.Schema.SD;
 using WelraVex;
 using Xunit;
 
-/// <summary>The printed profile, rendered to preview pages.</summary>
+/// <summary>
+/// The printed profile, its pages drawn on a bitmap the way a print controller has them drawn
+/// (no printer is needed: Mono refuses to print, even to a preview, without one).
+/// </summary>
 public class PrintTests
 {
     private const string Controls =
@@ -34,19 +38,35 @@ public class PrintTests
         return (T)Base.Read(document.DocumentElement);
     }
 
-    private static int Pages(ProfilePrintDocument document)
+    private sealed class Printed : ProfilePrintDocument
     {
-        PreviewPrintController preview = new PreviewPrintController();
-        document.PrintController = preview;
-        document.Print();
-        return preview.GetPreviewPageInfo().Length;
+        public Printed(Controller controller, Profile profile) : base("Stick", controller, profile) { }
+
+        public int Pages()
+        {
+            int pages = 0;
+            this.OnBeginPrint(new PrintEventArgs());
+            using (Bitmap page = new Bitmap(850, 1100))
+            using (Graphics g = Graphics.FromImage(page))
+            {
+                PrintPageEventArgs e;
+                do
+                {
+                    e = new PrintPageEventArgs(g, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null);
+                    this.OnPrintPage(e);
+                    pages++;
+                } while (e.HasMorePages);
+            }
+            this.OnEndPrint(new PrintEventArgs());
+            return pages;
+        }
     }
 
     [Fact]
     public void EveryKindOfControlInTwoShiftStatesFitsOnePage()
     {
-        using (ProfilePrintDocument document = new ProfilePrintDocument("Stick", Read<Controller>(Controls), Read<Profile>(States)))
-            Assert.Equal(1, Pages(document));
+        using (Printed document = new Printed(Read<Controller>(Controls), Read<Profile>(States)))
+            Assert.Equal(1, document.Pages());
     }
 
     [Fact]
@@ -57,11 +77,11 @@ public class PrintTests
             controls.Append("<ControlButton Index='" + i + "' Hid='" + (i + 1) + "' Name='Button " + i + "'/>");
         controls.Append("</ControlList></Controller>");
 
-        using (ProfilePrintDocument document = new ProfilePrintDocument("Stick", Read<Controller>(controls.ToString()), Read<Profile>(States)))
+        using (Printed document = new Printed(Read<Controller>(controls.ToString()), Read<Profile>(States)))
         {
-            int pages = Pages(document);
+            int pages = document.Pages();
             Assert.True(pages > 2, pages + " pages");
-            Assert.Equal(pages, Pages(document));
+            Assert.Equal(pages, document.Pages());
         }
     }
 }
