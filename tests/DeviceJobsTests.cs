@@ -195,6 +195,18 @@ public class DeviceJobsTests : IDisposable
     }
 
     [Fact]
+    public void DisconnectedControllerIsClosed()
+    {
+        string closed = null;
+        Events.HidDeviceClosed.Register(args => closed = closed ?? args.LinkName);
+        Ui.Run(() => Events.DeviceChanged.Broadcast(new DeviceChangedArgs(null)));
+        Assert.Equal(m_link, closed);
+        Assert.Equal("false", Driver("CplMode"));
+        Input("1 1");
+        Assert.Empty(Seen);
+    }
+
+    [Fact]
     public void StartupPageKeepsItsShowAtStartupChoice()
     {
         Ui.Run(() =>

@@ -23,8 +23,6 @@ namespace SaiNode
 
 		public string			Tag { get; private set; }
 
-		public Base				Parent { get; private set; }
-
 		public IList<Base>		Children
 		{
 			get { return this.m_children.AsReadOnly(); }
@@ -45,14 +43,7 @@ namespace SaiNode
 
 		public void				Add(Base child)
 		{
-			child.Parent = this;
 			this.m_children.Add(child);
-		}
-
-		public void				Remove(Base child)
-		{
-			this.m_children.Remove(child);
-			child.Parent = null;
 		}
 
 		/// <summary>
@@ -73,24 +64,13 @@ namespace SaiNode
 			return null;
 		}
 
-		public T				FindChild<T>() where T : Base
-		{
-			foreach (Base child in this.m_children)
-			{
-				T found = child as T;
-				if (found != null)
-					return found;
-			}
-			return null;
-		}
-
-		public string			GetAttribute(string name)
+		protected string		GetAttribute(string name)
 		{
 			string value;
 			return this.m_attributes.TryGetValue(name, out value) ? value : null;
 		}
 
-		public void				SetAttribute(string name, string value)
+		protected void			SetAttribute(string name, string value)
 		{
 			if (value == null)
 				this.m_attributes.Remove(name);
