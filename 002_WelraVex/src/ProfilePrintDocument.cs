@@ -129,7 +129,7 @@ namespace WelraVex
 		private void AddControl(NodeControl control, NodeControl assignment)
 		{
 			string name = control.Name;
-			if (this.IsShiftButton(control.Hid))
+			if (Zalvazo.ProfileEditorControl.ShiftStateManager.IsShiftButton(this.m_profile, control.Hid))
 			{
 				this.Add(false, g => this.m_artist.MeasureControlShiftButton(g, name), (g, r) => this.m_artist.DrawControlShiftButton(g, r, name));
 			}
@@ -166,17 +166,6 @@ namespace WelraVex
 					return control;
 			}
 			return null;
-		}
-
-		/// <summary>A shift state of the profile has that button as its shift button (hid 0: none).</summary>
-		private bool IsShiftButton(uint hid)
-		{
-			foreach (ShiftState state in this.m_profile.ShiftStates)
-			{
-				if (hid != 0 && state.ShiftButton == hid)
-					return true;
-			}
-			return false;
 		}
 	}
 }

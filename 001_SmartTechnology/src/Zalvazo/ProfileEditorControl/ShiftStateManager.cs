@@ -10,7 +10,12 @@ namespace Zalvazo.ProfileEditorControl
 		/// <summary>A shift state of the current profile has that button as its shift button.</summary>
 		public bool IsShiftButton(uint hid)
 		{
-			Profile profile = ProfileDoc.Instance.Profile.CurrentProfile;
+			return IsShiftButton(ProfileDoc.Instance.Profile.CurrentProfile, hid);
+		}
+
+		/// <summary>A shift state of the profile has that button as its shift button (hid 0: none).</summary>
+		internal static bool IsShiftButton(Profile profile, uint hid)
+		{
 			if (profile == null || hid == 0)
 				return false;
 
