@@ -92,6 +92,26 @@ public class DocumentTests : IDisposable
 	}
 
 	[Fact]
+	public void Open_FileThatIsNotAProfile_ShowsWhyAndKeepsTheProfile()
+	{
+		string kept = Path.Combine(Folder, "before.profile");
+		File.WriteAllText(Path.Combine(Folder, "broken.profile"), "not a profile");
+		string shown = null;
+		Ui.Run(() =>
+		{
+			Doc.Doc.File.Save(kept);
+			Profile profile = Doc.CurrentProfile;
+			Dirty();
+			Ui.Answer(form => { Ui.Answer(dialog => { Ui.Answer(box => { shown = box.Text; Press(box, "OK"); }); FileDialog(dialog, "broken.profile"); }); Press(form, "No"); });
+			Click("m_toolStripButtonOpen");
+			Assert.Same(profile, Doc.CurrentProfile);
+			Assert.Equal(kept, Doc.Doc.Title.Path);
+			Assert.Equal(Localize.LoadedProfile + ": before *", Label());
+		});
+		Assert.Equal(Localize.Profile, shown);
+	}
+
+	[Fact]
 	public void Save_UntitledAsksForName_UnsavedMark_ClosePromptCancelKeepsEditor()
 	{
 		Ui.Run(() =>

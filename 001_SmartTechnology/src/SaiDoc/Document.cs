@@ -1,5 +1,6 @@
 namespace SaiDoc
 {
+	using System;
 	using System.Windows.Forms;
 
 	/// <summary>The file a document is kept in, and whether it has unsaved changes.</summary>
@@ -24,9 +25,20 @@ namespace SaiDoc
 			this.m_document = document;
 		}
 
+		/// <summary>
+		/// Reads the file; when it can't be read, shows why and leaves the document as it was.
+		/// </summary>
 		public void		Open(string path)
 		{
-			this.m_document.Read(path);
+			try
+			{
+				this.m_document.Read(path);
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show(this.m_document.Owner, e.Message, Pr0fileEditorForms.Localize.Profile, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
 			this.m_document.Title.Path = path;
 			this.m_document.Title.IsDirty = false;
 		}
