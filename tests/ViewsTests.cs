@@ -48,6 +48,7 @@ public class ViewsTests
 
 		Ui.Run(() =>
 		{
+			EventsInstance.Events.ToolStripVisible.Broadcast(new ToolStripVisibleArgs(false));
 			Seeds.Instance.Add(Seed.Load(Path.Combine(Folders.CommonSeed, Pad + ".xml")));
 			Seeds.Instance.CurIndex = Seeds.Instance.Cast<Seed>().ToList().FindIndex(seed => seed.Guid == Pad);
 			Manager.GetType().GetProperty("ViewsVisible").SetValue(Manager, true);
@@ -55,6 +56,22 @@ public class ViewsTests
 		});
 		Assert.Equal(new[] { "StandInPad.Controls", "StandInPad.Assignments" }, Ui.Run(() => container.ContentPanel.Controls.OfType<IProfileView>().Select(view => view.Id).ToArray()));
 		Assert.Equal(0, shown());
+		Assert.True(Ui.Run(() => bar.Visible));
+
+		// A profile loaded as the editor loads one: the views follow it.
+		string race = Path.Combine(Ui.Root, "files", "race.profile");
+		File.WriteAllText(race, "<ProfileFile><Controller><ControlList><ControlButton Index=\"0\" Hid=\"1\" Name=\"Button 1\" /></ControlList></Controller>" +
+			"<Profile Name=\"race\"><Commands><Command Id=\"1\" Name=\"Boost\" /><Command Id=\"2\" Name=\"Brake\" /></Commands>" +
+			"<ShiftState Name=\"Normal\"><ControlButton Index=\"0\" Command=\"1\" /></ShiftState>" +
+			"<ShiftState Name=\"Shifted\"><ControlButton Index=\"0\" Command=\"2\" /></ShiftState></Profile></ProfileFile>");
+		string[] assignments = Ui.Run(() =>
+		{
+			ProfileDoc.Instance.Profile.Doc.File.Open(race);
+			ProfileDoc.Instance.Profile.OnNewDoc();
+			ListView list = ((Control)container.ContentPanel.Controls.OfType<IProfileView>().Last()).Controls.OfType<ListView>().Single();
+			return list.Columns.Cast<ColumnHeader>().Select(column => column.Text).Concat(list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text)).ToArray();
+		});
+		Assert.Equal(new[] { "Control", "Hid", "Normal", "Shifted", "Button 1", "1", "Boost", "Brake" }, assignments);
 
 		ToolStripSplitButton views = (ToolStripSplitButton)bar.Items[4];
 		Ui.Run(() => views.DropDown.Items[1].PerformClick());
