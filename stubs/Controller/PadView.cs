@@ -76,6 +76,8 @@ namespace StandInPad
 				this.m_list.Columns.Add("Latched", 60);
 
 			ControlList controls = controller.FindChildRecursive(ControlList.StaticTag) as ControlList;
+			if (controls == null)
+				return;
 			foreach (NodeControl control in controls.Controls)
 			{
 				ListViewItem item = new ListViewItem(new string[] { control.Name, control.Hid.ToString() });
