@@ -809,6 +809,11 @@ namespace Zalvazo.ProfileEditorControl
 				{
 					this.ShowProfileError();
 					PR("Handler_OnTestProfile: Failed to assign profile: " + e2.Message);
+					File.Delete(tempPath);
+					this.m_profile.Doc.Title.Path = oldPath;
+					this.m_profile.CurrentProfile.Name = profileName;
+					if (isProfileDirty)
+						this.m_profile.SetDirty();
 					return;
 				}
 
