@@ -31,6 +31,18 @@ public class ViewsTests
 		Manager.GetType().GetMethod(method).Invoke(Manager, args);
 	}
 
+	/// <summary>A plug-in that gives every controller but the empty alias one view fewer.</summary>
+	private class FewerViewsForOtherControllers : IProfileDevice
+	{
+		public System.Collections.ObjectModel.ReadOnlyCollection<IProfileView> Views(string alias)
+		{
+			var views = PlugIn().Views(alias);
+			return alias == Guid.Empty.ToString() ? views : new System.Collections.ObjectModel.ReadOnlyCollection<IProfileView>(views.Take(views.Count - 1).ToList());
+		}
+
+		public IApplicationView ApplicationView(string skinId) { return null; }
+	}
+
 	[Fact]
 	public void GrabInterfaceFindsThePlugInsDeviceAndNothingInOtherDlls()
 	{
@@ -92,6 +104,17 @@ public class ViewsTests
 			Ui.Editor.ShowController(PlugIn(), Guid.Empty);
 		});
 		Assert.Equal(1, shown());
+
+		// The same plug-in shows another controller with fewer views, so the selection is lost; back on
+		// the first controller, every one of its views is in the panel again.
+		var plugIn = new FewerViewsForOtherControllers();
+		Ui.Run(() =>
+		{
+			Ui.Editor.ShowController(plugIn, Guid.Empty);
+			Ui.Editor.ShowController(plugIn, Pad);
+			Ui.Editor.ShowController(plugIn, Guid.Empty);
+		});
+		Assert.Equal(new[] { "StandInPad.Controls", "StandInPad.Assignments" }, Ui.Run(() => container.ContentPanel.Controls.OfType<IProfileView>().Select(view => view.Id).ToArray()));
 		Ui.Run(() => Manager.GetType().GetProperty("ViewsVisible").SetValue(Manager, false));
 	}
 }

@@ -261,7 +261,7 @@ internal class ViewManager
                 firstView = m_readOnlyViews[ m_currentViewIndex ] as Control;
             }
 
-            deleteOldViews = true;
+            deleteOldViews = (firstView != null);
 
             foreach (IProfileView profileView in m_readOnlyViews)
             {
