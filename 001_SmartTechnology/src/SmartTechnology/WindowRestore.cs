@@ -102,19 +102,10 @@ namespace SmartTechnology
                 // vitual desktop.
 
                 System.Drawing.Rectangle combinedBounds = new Rectangle();
-                // Widths are summed and the tallest height kept; two 1920x1080 screens give a
-                // 3840x1080 area.
+                // The area is the smallest rectangle holding every screen, wherever each is placed;
+                // two 1920x1080 screens side by side give 3840x1080, one above the other 1920x2160.
                 foreach (System.Windows.Forms.Screen screen in System.Windows.Forms.Screen.AllScreens) {
-                    combinedBounds.Width += screen.Bounds.Width;
-                    if (combinedBounds.Height < screen.Bounds.Height) {
-                        combinedBounds.Height = screen.Bounds.Height;
-                    }
-                    if (combinedBounds.X > screen.Bounds.X) {
-                        combinedBounds.X = screen.Bounds.X;
-                    }
-                    if (combinedBounds.Y > screen.Bounds.Y) {
-                        combinedBounds.Y = screen.Bounds.Y;
-                    }
+                    combinedBounds = Rectangle.Union(combinedBounds, screen.Bounds);
                 }
                 // Saved size never goes below the passed minimum; a saved width of 300 with a
                 // minimum of 400 becomes 400.
