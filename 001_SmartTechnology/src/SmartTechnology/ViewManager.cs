@@ -39,7 +39,8 @@ internal class ViewManager
         {
             set
             {
-                this.BackColor = m_defaultColour;
+                if (m_highlight)
+                    this.BackColor = m_defaultColour;
 
                 if (m_highlight == false && value == true)
                 {
@@ -62,7 +63,8 @@ internal class ViewManager
                     // The manager is created lazily on first access. Its constructor registers the
                     // event handlers.
                     lock (Padlock)
-                        m_instance = new ViewManager();
+                        if (m_instance == null)
+                            m_instance = new ViewManager();
                 }
                 return m_instance;
             }
@@ -443,6 +445,7 @@ internal class ViewManager
 
     public void Event_ShowNextView( NoArgs args)
     {
+        if (m_readOnlyViews == null) return;
         int viewIndex = CurrentViewIndex;
         int numViews  = m_readOnlyViews.Count;
 
@@ -551,6 +554,7 @@ internal class ViewManager
         // The icon is converted to an HBITMAP with a transparent background colour before it is
         // used as the button image.
         button1.Image = Image.FromHbitmap(tmp.GetHbitmap(Color.Transparent));
+        tmp.Dispose();
         button1.ImageTransparentColor = Color.Blue;
 
         button1.Text = m_readOnlyViews[index].ViewName;
@@ -579,6 +583,7 @@ internal class ViewManager
 
     private void Event_SetViewById(SetViewByIdArgs args)
     {
+        if (m_readOnlyViews == null) return;
         for (int i = 0; i < m_readOnlyViews.Count; i++)
         {
             IProfileView profileView = m_readOnlyViews[i];

@@ -419,8 +419,9 @@ namespace Zalvazo.ProfileEditorControl
 			catch (DeviceException e)
 			{
 				PR("OpenHidDevice: " + e.Message);
-				// With no showing device, the profile, test and clear actions all return early.
-				this.m_showingDevice = null;
+				// What was opened is closed again. With no showing device, the profile, test and clear
+				// actions all return early.
+				this.CloseHidDevice();
 			}
 		}
 
@@ -670,10 +671,12 @@ namespace Zalvazo.ProfileEditorControl
 				{
 					// Every connected device holding this profile is cleared. A failure on one
 					// device does not stop the others.
-					TorontoDevice device = new TorontoDevice(currentDevice.LinkName);
-					if (String.Compare(device.Profile, filePath, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+					using (TorontoDevice device = new TorontoDevice(currentDevice.LinkName))
 					{
-						device.ClearProfile();
+						if (String.Compare(device.Profile, filePath, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+						{
+							device.ClearProfile();
+						}
 					}
 				}
 				catch
