@@ -323,10 +323,8 @@ namespace WelraVex
 							Directional directional = child as Directional;
 							if (directional != null)
 							{
-								// This label has no space before the parenthesis while
-								// DrawControlAxis draws " (", so the measured width can fall a
-								// little short of the drawn label.
-								namesize = g.MeasureString(name + "(" + directional.Sensitivity.ToString(CultureInfo.CurrentCulture) + ")", this.ControlNameFont);
+								// The label is measured as DrawControlAxis draws it, with " (".
+								namesize = g.MeasureString(name + " (" + directional.Sensitivity.ToString(CultureInfo.CurrentCulture) + ")", this.ControlNameFont);
 								string text1 = " = " + helper.GetCommandName(directional.Up);
 								string text2 = " = " + helper.GetCommandName(directional.Down);
 								SizeF upsize = this.MeasureDirectionalAxis(g, text1, Resource.IncrementImage);
@@ -620,8 +618,7 @@ namespace WelraVex
 
 		/// <summary>
 		/// Disposes every font, brush and pen held, including ones assigned through the setters, so
-		/// objects passed in become unusable after this call. The StringFormat is not disposed
-		/// here.
+		/// objects passed in become unusable after this call. The StringFormat is disposed too.
 		/// </summary>
 		public void Dispose()
 		{
@@ -657,6 +654,8 @@ namespace WelraVex
 				this.m_font_subtitle.Dispose();
 			if (this.m_font_title != null)
 				this.m_font_title.Dispose();
+			if (this.m_fmt != null)
+				this.m_fmt.Dispose();
 		}
 		#endregion
 
