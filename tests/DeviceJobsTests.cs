@@ -110,7 +110,7 @@ public class DeviceJobsTests : IDisposable
             Ui.Answer(box => { shown = box.Text; box.Close(); });
             Events.Command_ActivateProfile.Broadcast(new NoArgs());
         });
-        Assert.Equal(Pr0fileEditorForms.Localize.Profile, shown);
+        Assert.Equal(ProfileEditorForms.Localize.Profile, shown);
     }
 
     [Fact]

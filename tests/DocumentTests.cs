@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using Pr0fileEditorForms;
+using ProfileEditorForms;
 using SaiNode;
 using SaiNode.Schema.SD;
 using Xunit;

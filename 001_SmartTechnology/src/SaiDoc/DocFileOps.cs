@@ -83,9 +83,9 @@ namespace SaiDoc
 			if (!doc.Title.IsDirty)
 				return true;
 
-			string name = doc.Title.HasTitle ? System.IO.Path.GetFileNameWithoutExtension(doc.Title.Path) : Pr0fileEditorForms.Localize.Untitled;
+			string name = doc.Title.HasTitle ? System.IO.Path.GetFileNameWithoutExtension(doc.Title.Path) : ProfileEditorForms.Localize.Untitled;
 			DialogResult answer = MessageBox.Show(doc.Owner, "Do you want to save the changes to " + name + "?",
-				Pr0fileEditorForms.Localize.Profile, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+				ProfileEditorForms.Localize.Profile, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
 
 			if (answer == DialogResult.Cancel)
 				return false;

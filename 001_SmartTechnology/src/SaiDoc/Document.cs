@@ -36,7 +36,7 @@ namespace SaiDoc
 			}
 			catch (Exception e)
 			{
-				MessageBox.Show(this.m_document.Owner, e.Message, Pr0fileEditorForms.Localize.Profile, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show(this.m_document.Owner, e.Message, ProfileEditorForms.Localize.Profile, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
 			this.m_document.Title.Path = path;

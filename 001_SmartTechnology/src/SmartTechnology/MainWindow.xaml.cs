@@ -872,9 +872,9 @@ namespace SmartTechnology
             if (m_loadedApplicationView != null)
             {
                 if (DriverVersion == null)
-                    m_loadedApplicationView.DriverVersionString = Pr0fileEditorForms.Localize.DriverNotLoaded != null ? Pr0fileEditorForms.Localize.DriverNotLoaded : string.Empty;
+                    m_loadedApplicationView.DriverVersionString = ProfileEditorForms.Localize.DriverNotLoaded != null ? ProfileEditorForms.Localize.DriverNotLoaded : string.Empty;
                 else
-                    m_loadedApplicationView.DriverVersionString = Pr0fileEditorForms.Localize.DriverVersion + " - " + DriverVersion.ToString();
+                    m_loadedApplicationView.DriverVersionString = ProfileEditorForms.Localize.DriverVersion + " - " + DriverVersion.ToString();
             }
         }
 
@@ -1095,7 +1095,7 @@ namespace SmartTechnology
             {
                 string manualDirectory = Zalvazo.Folders.Manuals;
                 // we trust the application developer to copy with the ISO codes not managed by U.S
-                string consoleManualFilename = manualDirectory + Pr0fileEditorForms.Localize.Manual;
+                string consoleManualFilename = manualDirectory + ProfileEditorForms.Localize.Manual;
                 Zalvazo.Internet.Url.Launch(consoleManualFilename, null);
             }
         }

@@ -10,7 +10,7 @@ namespace Zalvazo.Localization
 		/// </summary>
 		public static void RestoreLocalization()
 		{
-			Pr0fileEditorForms.Localize.Culture = CultureInfo.InstalledUICulture;
+			ProfileEditorForms.Localize.Culture = CultureInfo.InstalledUICulture;
 		}
 	}
 }

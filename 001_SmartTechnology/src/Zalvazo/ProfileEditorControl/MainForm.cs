@@ -38,11 +38,11 @@ namespace Zalvazo.ProfileEditorControl
 		{
 			get
 			{
-				return this.m_toolStripButtonPr0file.Enabled;
+				return this.m_toolStripButtonProfile.Enabled;
 			}
 			set
 			{
-				this.m_toolStripButtonPr0file.Enabled = value;
+				this.m_toolStripButtonProfile.Enabled = value;
 			}
 		}
 
@@ -67,7 +67,7 @@ namespace Zalvazo.ProfileEditorControl
 				}
 				else
 				{
-					string ret = Pr0fileEditorForms.Localize.Untitled;
+					string ret = ProfileEditorForms.Localize.Untitled;
 					// Untitled is the fallback when the localized text is missing or empty.
 					return (String.IsNullOrEmpty(ret)) ? "Untitled" : ret;
 				}
@@ -161,7 +161,7 @@ namespace Zalvazo.ProfileEditorControl
 
 		public void						ShowProfileError()
 		{
-            Zalvazo.ProfileEditor_Control.RtlAwareMessageBox.ShowMessage(Pr0fileEditorForms.Localize.UnknownErrorProfilingDevice, Pr0fileEditorForms.Localize.Profile, MessageBoxButtons.OK);
+            Zalvazo.ProfileEditor_Control.RtlAwareMessageBox.ShowMessage(ProfileEditorForms.Localize.UnknownErrorProfilingDevice, ProfileEditorForms.Localize.Profile, MessageBoxButtons.OK);
 		}
 
 		// Overridden methods                                               --
@@ -245,7 +245,7 @@ namespace Zalvazo.ProfileEditorControl
 			profileName = FileName;
 
             // A trailing " *" marks unsaved changes.
-            this.m_toolStrip_ProfileName.Text = Pr0fileEditorForms.Localize.LoadedProfile + ": " +
+            this.m_toolStrip_ProfileName.Text = ProfileEditorForms.Localize.LoadedProfile + ": " +
                                                                 profileName +
                                                                 ((this.m_profile.Doc.Title.IsDirty) ? " *" : String.Empty);
 		}
@@ -551,7 +551,7 @@ namespace Zalvazo.ProfileEditorControl
 
 		private void					Event_ActivateProfile(NoArgs args)
 		{
-			this.Handler_OnPr0file(this, new EventArgs());
+			this.Handler_OnProfile(this, new EventArgs());
 		}
 
 		private void					Event_NewProfile(NoArgs args)
@@ -709,7 +709,7 @@ namespace Zalvazo.ProfileEditorControl
 			this.UpdateProfileName();
 		}
 
-		private void					Handler_OnPr0file(object sender, EventArgs e)
+		private void					Handler_OnProfile(object sender, EventArgs e)
 		{
 			if (this.m_showingDevice == null)
 				return;
@@ -905,7 +905,7 @@ namespace Zalvazo.ProfileEditorControl
         private ToolStripMenuItem m_toolStripMenuItemSaveAs;
         private ToolStripSplitButton Views;
         private ToolStripButton toolStripTestButton;
-        private ToolStripButton m_toolStripButtonPr0file;
+        private ToolStripButton m_toolStripButtonProfile;
         private ToolStripDropDownButton toolStripDropDownButton1;
 		private ToolStripMenuItem printToolStripMenuItem;
 		private ToolStripMenuItem openToolStripMenuItem;
@@ -927,7 +927,7 @@ namespace Zalvazo.ProfileEditorControl
 			this.m_toolStripMenuItemSaveAs = new ToolStripMenuItem();
 			this.m_toolStripCombo = new ToolStripComboBox();
 			this.Views = new ToolStripSplitButton();
-			this.m_toolStripButtonPr0file = new ToolStripButton();
+			this.m_toolStripButtonProfile = new ToolStripButton();
 			this.toolStripTestButton = new ToolStripButton();
 			this.m_toolStripButtonPrint = new ToolStripButton();
 			this.toolStripDropDownButton1 = new ToolStripDropDownButton();
@@ -963,7 +963,7 @@ namespace Zalvazo.ProfileEditorControl
 			this.m_toolStrip.BackColor = SystemColors.Control;
 			this.m_toolStrip.GripMargin = new Padding(0);
 			this.m_toolStrip.GripStyle = ToolStripGripStyle.Hidden;
-			this.m_toolStrip.Items.AddRange(new ToolStripItem[] {this.m_toolStripButtonNew, this.m_toolStripButtonOpen, this.m_toolStripButtonSave, this.m_toolStripCombo, this.Views, this.m_toolStripButtonPr0file, this.toolStripTestButton, this.m_toolStripButtonPrint, this.toolStripDropDownButton1, this.m_toolStrip_ProfileName});
+			this.m_toolStrip.Items.AddRange(new ToolStripItem[] {this.m_toolStripButtonNew, this.m_toolStripButtonOpen, this.m_toolStripButtonSave, this.m_toolStripCombo, this.Views, this.m_toolStripButtonProfile, this.toolStripTestButton, this.m_toolStripButtonPrint, this.toolStripDropDownButton1, this.m_toolStrip_ProfileName});
 			this.m_toolStrip.LayoutStyle = ToolStripLayoutStyle.HorizontalStackWithOverflow;
 			this.m_toolStrip.Name = "m_toolStrip";
 			this.m_toolStrip.RenderMode = ToolStripRenderMode.System;
@@ -1010,12 +1010,12 @@ namespace Zalvazo.ProfileEditorControl
 			this.Views.Name = "Views";
 			this.Views.Click += new EventHandler(this.Handler_ViewsButton);
 			// 
-			// m_toolStripButtonPr0file
+			// m_toolStripButtonProfile
 			// 
-			this.m_toolStripButtonPr0file.DisplayStyle = ToolStripItemDisplayStyle.Image;
-			manager.ApplyResources(this.m_toolStripButtonPr0file, "m_toolStripButtonPr0file");
-			this.m_toolStripButtonPr0file.Name = "m_toolStripButtonPr0file";
-			this.m_toolStripButtonPr0file.Click += new EventHandler(this.Handler_OnPr0file);
+			this.m_toolStripButtonProfile.DisplayStyle = ToolStripItemDisplayStyle.Image;
+			manager.ApplyResources(this.m_toolStripButtonProfile, "m_toolStripButtonProfile");
+			this.m_toolStripButtonProfile.Name = "m_toolStripButtonProfile";
+			this.m_toolStripButtonProfile.Click += new EventHandler(this.Handler_OnProfile);
 			// 
 			// toolStripTestButton
 			// 
@@ -1087,15 +1087,15 @@ namespace Zalvazo.ProfileEditorControl
 		{
 			// Only a null localized string keeps the existing text. An empty string is applied as
 			// it is.
-			this.m_toolStripButtonNew.Text =  (Pr0fileEditorForms.Localize.ToolStrip_New != null) ? Pr0fileEditorForms.Localize.ToolStrip_New : this.m_toolStripButtonNew.Text;
-			this.m_toolStripButtonOpen.Text = (Pr0fileEditorForms.Localize.ToolStrip_Open != null) ? Pr0fileEditorForms.Localize.ToolStrip_Open : this.m_toolStripButtonOpen.Text;
-			this.m_toolStripButtonPr0file.Text = (Pr0fileEditorForms.Localize.Pr0file != null) ? Pr0fileEditorForms.Localize.Pr0file : this.m_toolStripButtonPr0file.Text;
-			this.m_toolStripButtonPrint.Text = (Pr0fileEditorForms.Localize.ToolStrip_Print != null) ? Pr0fileEditorForms.Localize.ToolStrip_Print : this.m_toolStripButtonPrint.Text;
-            this.m_toolStripButtonSave.Text = (Pr0fileEditorForms.Localize.ToolStrip_Save != null) ? Pr0fileEditorForms.Localize.ToolStrip_Save : this.m_toolStripButtonSave.Text;
-            this.m_toolStripMenuItemSave.Text = (Pr0fileEditorForms.Localize.ToolStrip_Save != null) ? Pr0fileEditorForms.Localize.ToolStrip_Save : this.m_toolStripMenuItemSave.Text;
-            this.m_toolStripMenuItemSaveAs.Text = (Pr0fileEditorForms.Localize.ToolStrip_SaveAs != null) ? Pr0fileEditorForms.Localize.ToolStrip_SaveAs : this.m_toolStripMenuItemSaveAs.Text;
-			this.toolStripTestButton.Text = (Pr0fileEditorForms.Localize.ToolStrip_TestProfile != null) ? Pr0fileEditorForms.Localize.ToolStrip_TestProfile : this.toolStripTestButton.Text;
-            this.Views.Text = (Pr0fileEditorForms.Localize.ToolStrip_Views != null) ? Pr0fileEditorForms.Localize.ToolStrip_Views : this.Views.Text;
+			this.m_toolStripButtonNew.Text =  (ProfileEditorForms.Localize.ToolStrip_New != null) ? ProfileEditorForms.Localize.ToolStrip_New : this.m_toolStripButtonNew.Text;
+			this.m_toolStripButtonOpen.Text = (ProfileEditorForms.Localize.ToolStrip_Open != null) ? ProfileEditorForms.Localize.ToolStrip_Open : this.m_toolStripButtonOpen.Text;
+			this.m_toolStripButtonProfile.Text = (ProfileEditorForms.Localize.ToolStrip_Profile != null) ? ProfileEditorForms.Localize.ToolStrip_Profile : this.m_toolStripButtonProfile.Text;
+			this.m_toolStripButtonPrint.Text = (ProfileEditorForms.Localize.ToolStrip_Print != null) ? ProfileEditorForms.Localize.ToolStrip_Print : this.m_toolStripButtonPrint.Text;
+            this.m_toolStripButtonSave.Text = (ProfileEditorForms.Localize.ToolStrip_Save != null) ? ProfileEditorForms.Localize.ToolStrip_Save : this.m_toolStripButtonSave.Text;
+            this.m_toolStripMenuItemSave.Text = (ProfileEditorForms.Localize.ToolStrip_Save != null) ? ProfileEditorForms.Localize.ToolStrip_Save : this.m_toolStripMenuItemSave.Text;
+            this.m_toolStripMenuItemSaveAs.Text = (ProfileEditorForms.Localize.ToolStrip_SaveAs != null) ? ProfileEditorForms.Localize.ToolStrip_SaveAs : this.m_toolStripMenuItemSaveAs.Text;
+			this.toolStripTestButton.Text = (ProfileEditorForms.Localize.ToolStrip_TestProfile != null) ? ProfileEditorForms.Localize.ToolStrip_TestProfile : this.toolStripTestButton.Text;
+            this.Views.Text = (ProfileEditorForms.Localize.ToolStrip_Views != null) ? ProfileEditorForms.Localize.ToolStrip_Views : this.Views.Text;
 			this.UpdateProfileName();
 		}
 	}

@@ -136,7 +136,7 @@ namespace Zalvazo.ProfileEditorControl
 			Seed seed = Seeds.Instance.CurSeed;
 			this.CurrentController = (seed == null || seed.Controller == null) ? new Controller() : (Controller)seed.Controller.Clone();
 			this.CurrentProfile = new Profile();
-			this.CurrentProfile.Name = Pr0fileEditorForms.Localize.Untitled;
+			this.CurrentProfile.Name = ProfileEditorForms.Localize.Untitled;
 		}
 
 		protected internal override void Read(string path)

@@ -1,4 +1,4 @@
-namespace Pr0fileEditorForms
+namespace ProfileEditorForms
 {
 	using System.Globalization;
 	using System.Resources;
@@ -8,7 +8,7 @@ namespace Pr0fileEditorForms
 	/// </summary>
 	public static class Localize
 	{
-		private static readonly ResourceManager m_resourceManager = new ResourceManager("Pr0fileEditorForms.Localize", typeof(Localize).Assembly);
+		private static readonly ResourceManager m_resourceManager = new ResourceManager("ProfileEditorForms.Localize", typeof(Localize).Assembly);
 
 		public static ResourceManager ResourceManager
 		{
@@ -48,9 +48,9 @@ namespace Pr0fileEditorForms
 			get { return ResourceManager.GetString("ToolStrip_Open", Culture); }
 		}
 
-		public static string Pr0file
+		public static string ToolStrip_Profile
 		{
-			get { return ResourceManager.GetString("Pr0file", Culture); }
+			get { return ResourceManager.GetString("ToolStrip_Profile", Culture); }
 		}
 
 		public static string ToolStrip_Print
