@@ -161,7 +161,7 @@ namespace Zalvazo.ProfileEditorControl
 
 		public void						ShowProfileError()
 		{
-            Zalvazo.ProfileEditor_Control.RtlAwareMessageBox.ShowMessage(ProfileEditorForms.Localize.UnknownErrorProfilingDevice, ProfileEditorForms.Localize.Profile, MessageBoxButtons.OK);
+            RtlAwareMessageBox.ShowMessage(ProfileEditorForms.Localize.UnknownErrorProfilingDevice, ProfileEditorForms.Localize.Profile, MessageBoxButtons.OK);
 		}
 
 		// Overridden methods                                               --

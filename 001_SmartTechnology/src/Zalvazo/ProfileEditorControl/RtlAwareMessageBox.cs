@@ -1,8 +1,7 @@
 using System.Globalization;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
-namespace Zalvazo.ProfileEditor_Control
+namespace Zalvazo.ProfileEditorControl
 {
 	internal static class RtlAwareMessageBox
 	{
