@@ -93,9 +93,9 @@ namespace Zalvazo.ProfileEditorControl
             this.Font = null;
             this.Name = "MainForm";
 			this.ResumeLayout(false);
-			// Index 4 is the Views split button, given the order used in InitializeComponent's
-			// AddRange. Reordering those items changes which button is hidden.
-			this.m_toolStrip.Items[4].Visible = false; //Remove the "Views" button
+			// DropDownButtonIndex is the Views split button, given the order used in
+			// InitializeComponent's AddRange. Reordering those items changes which button is hidden.
+			this.m_toolStrip.Items[ViewManager.DropDownButtonIndex].Visible = false; //Remove the "Views" button
 			this.m_toolStrip.Renderer = new ProfileToolStripRenderer();
 		}
 
@@ -240,9 +240,7 @@ namespace Zalvazo.ProfileEditorControl
 
 		private void					UpdateProfileName()
 		{
-			string profileName  = null;
-
-			profileName = FileName;
+			string profileName = FileName;
 
             // A trailing " *" marks unsaved changes.
             this.m_toolStrip_ProfileName.Text = ProfileEditorForms.Localize.LoadedProfile + ": " +
@@ -356,7 +354,7 @@ namespace Zalvazo.ProfileEditorControl
 						}
 
 						// This compares against the id as the reader reported it, before any
-						// odd-control substitution at 274. The value broadcast at 353 carries the
+						// odd-control substitution above. The value broadcast below carries the
 						// substituted args.
 						if (current.Hid == oldArgs.Id)
 						{
@@ -890,7 +888,7 @@ namespace Zalvazo.ProfileEditorControl
         
 
 		private ShiftStateManager		m_shiftStateManager;
-		private uint					m_lastSelected = (uint)0;
+		private uint					m_lastSelected = 0;
 
 		private bool					m_allowInput = false;
         
