@@ -20,7 +20,7 @@ namespace SmartTechnology
     /// </summary>
     public sealed partial class MainWindow
     {
-        private const string Identifyer = "ST: ";
+        private const string Identifier = "ST: ";
         private const int WindowMinimumWidthConst = 750;
         private const int WindowMinimumHeightConst = 750;
 
@@ -496,10 +496,10 @@ namespace SmartTechnology
                 {
                     try
                     {
-                        TorontoDevice device2 = new TorontoDevice(Zalvazo.DeviceSeeds.Seeds.Instance.CmdLineLink);
-                        m_linkAlias = device2.Alias;
-                        m_linkBalias = device2.Balias;
-                        device2.Close();
+                        TorontoDevice linkDevice = new TorontoDevice(Zalvazo.DeviceSeeds.Seeds.Instance.CmdLineLink);
+                        m_linkAlias = linkDevice.Alias;
+                        m_linkBalias = linkDevice.Balias;
+                        linkDevice.Close();
                     }
                     catch
                     {
@@ -511,8 +511,7 @@ namespace SmartTechnology
             // to a seed whose Guid is empty, or to the seed of the command-line link device.
             if (seed.Guid == m_linkBalias)
             {
-                Guid alias = Guid.Empty;
-                alias = TorontoDevice.GetAlias(Zalvazo.DeviceSeeds.Seeds.Instance.CmdLineLink);
+                Guid alias = TorontoDevice.GetAlias(Zalvazo.DeviceSeeds.Seeds.Instance.CmdLineLink);
 
                 if (alias != Guid.Empty)
                 {
@@ -546,10 +545,10 @@ namespace SmartTechnology
                     {
                         try
                         {
-                            TorontoDevice device2 = new TorontoDevice(suggestedLinkName);
-                            linkAlias = device2.Alias;
-                            linkBalias = device2.Balias;
-                            device2.Close();
+                            TorontoDevice linkDevice = new TorontoDevice(suggestedLinkName);
+                            linkAlias = linkDevice.Alias;
+                            linkBalias = linkDevice.Balias;
+                            linkDevice.Close();
                         }
                         catch
                         {
@@ -572,7 +571,7 @@ namespace SmartTechnology
                             // if the default seed is built, and the calling patameters specify a
                             // link and it matches the device specified on the command line then 
                             // we need to fire the event with the unknown link.
-                            if (seed.Guid == (linkBalias))
+                            if (seed.Guid == linkBalias)
                             {
                                 device = Zalvazo.DeviceSeeds.Seeds.Instance.FindDeviceWithLinkName(suggestedLinkName);
                             }
@@ -599,7 +598,7 @@ namespace SmartTechnology
                     // if the default seed is built, and the calling patameters specify a
                     // link and it matches the device specified on the command line then 
                     // we need to fire the event with the unknown link.
-                    if (seed.Guid == (linkBalias))
+                    if (seed.Guid == linkBalias)
                     {
                         device = Zalvazo.DeviceSeeds.Seeds.Instance.FindDeviceWithLinkName(suggestedLinkName);
                     }
@@ -769,17 +768,17 @@ namespace SmartTechnology
                 return false;
             }
 
-            IApplicationView fooo = null;
+            IApplicationView applicationView = null;
             try
             {
-                fooo = device.ApplicationView(skinId);
+                applicationView = device.ApplicationView(skinId);
             }
             catch (Exception ex)
             {
                 ShowError(ex.ToString());
             }
 
-            if (fooo == null)
+            if (applicationView == null)
                 return false;
 
             // Handlers are unhooked from the old view before it is uninitialized, so the old view
@@ -799,7 +798,7 @@ namespace SmartTechnology
                 m_loadedApplicationView.Uninitialize();
             }
 
-            m_loadedApplicationView = fooo;
+            m_loadedApplicationView = applicationView;
 
             if (m_loadedApplicationView != null)
             {
@@ -1083,11 +1082,9 @@ namespace SmartTechnology
         private void Event_ShowManual_Click(object sender, Zalvazo.CustomArgs.ViewManualArgs e)
         {
             // so we try the localized version of the manual first............
-            bool launched = false;
-
             // The localized manual is tried first. If it fails, the fallback path is built from
             // the manuals folder and the localized manual file name.
-            launched = Zalvazo.Internet.Url.Launch(e.url, e.htmlFile);
+            bool launched = Zalvazo.Internet.Url.Launch(e.url, e.htmlFile);
 
             // soooo if that doesnt work for some reason fall back to trying to launch we well no matter what base
             // language we are running as, and this should be an en version manual...............
