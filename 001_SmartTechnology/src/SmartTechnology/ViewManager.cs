@@ -510,7 +510,7 @@ internal class ViewManager
         events.ProfileButtonActivatedChanged.Register(new Handler<ProfileButtonActivatedChanged>(Event_ProfileButtonStateTracker));
         events.Command_ViewPressedFirstHandler(new Handler<NoArgs>(Event_ShowNextView));
         events.SetViewByIdFirstHandler(new Handler<SetViewByIdArgs>(Event_SetViewById));
-        events.LanguageChanged          .Register( new Handler<NoArgs>                      ( Event_LanguagedChanged   ) ) ;
+        events.LanguageChanged          .Register( new Handler<NoArgs>                      ( Event_LanguageChanged   ) ) ;
     }
 
     void InsertViewButtons()
@@ -520,7 +520,7 @@ internal class ViewManager
         // view order. For example, 2, then 1, then 0 gives 0, 1, 2.
         for (int i = m_readOnlyViews.Count - 1; i >= 0; i--)
         {
-            m_toolStrip.Items.Insert(InsertButtonIndex, (ToolStripItem)PrepareButton(i));
+            m_toolStrip.Items.Insert(InsertButtonIndex, PrepareButton(i));
         }
     }
 
@@ -533,9 +533,9 @@ internal class ViewManager
 
         for (int i = 0; i < m_readOnlyViews.Count; i++)
         {
-            ToolStripViewButton toolViewsDropDown = PrepareButton(i);
-            toolViewsDropDown.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
-            toolStripDropDown.Items.Add(toolViewsDropDown);
+            ToolStripViewButton viewButton = PrepareButton(i);
+            viewButton.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
+            toolStripDropDown.Items.Add(viewButton);
         }
         
         toolStripButton.DropDown  = toolStripDropDown;
@@ -546,24 +546,24 @@ internal class ViewManager
 
     private ToolStripViewButton PrepareButton( int index )
     {
-        ToolStripViewButton button1 = new ToolStripViewButton( index );
+        ToolStripViewButton button = new ToolStripViewButton( index );
 
-        button1.DisplayStyle = ToolStripItemDisplayStyle.Image;
+        button.DisplayStyle = ToolStripItemDisplayStyle.Image;
         Bitmap  tmp          = m_readOnlyViews[index].ViewIcon.ToBitmap();
 
         // The icon is converted to an HBITMAP with a transparent background colour before it is
         // used as the button image.
-        button1.Image = Image.FromHbitmap(tmp.GetHbitmap(Color.Transparent));
+        button.Image = Image.FromHbitmap(tmp.GetHbitmap(Color.Transparent));
         tmp.Dispose();
-        button1.ImageTransparentColor = Color.Blue;
+        button.ImageTransparentColor = Color.Blue;
 
-        button1.Text = m_readOnlyViews[index].ViewName;
-        button1.Click += new EventHandler(Event_ViewButton_Clicked);
-        button1.BackColor=SystemColors.Window;
-        return button1;
+        button.Text = m_readOnlyViews[index].ViewName;
+        button.Click += new EventHandler(Event_ViewButton_Clicked);
+        button.BackColor=SystemColors.Window;
+        return button;
     }
 
-    private void Event_LanguagedChanged(NoArgs e)
+    private void Event_LanguageChanged(NoArgs e)
     {
         if (m_currentViewIndex >=0 )
         {
