@@ -134,8 +134,8 @@ namespace WelraVex
 
 		public Brush ControlNameUnassignedBrush
 		{
-			get { return m_brush_controlname2; }
-			set { m_brush_controlname2 = value; }
+			get { return m_brush_controlname_unassigned; }
+			set { m_brush_controlname_unassigned = value; }
 		}
 
 		public Brush ShiftButtonBackgroundBrush
@@ -296,17 +296,17 @@ namespace WelraVex
 								// Each band's Value is its upper bound and the previous band's
 								// Value its lower bound, so the first band starts at 0. Bands of
 								// 25 and 60 measure as "0% - 25%" and "25% - 60%".
-								uint m = 0;
+								uint min = 0;
 								foreach (object grandchild in bands)
 								{
 									Band band = grandchild as Band;
 									if (band != null)
 									{
-										string text = FormatAxisBand(m, band.Value, helper.GetCommandName(band.Command));
+										string text = FormatAxisBand(min, band.Value, helper.GetCommandName(band.Command));
 										SizeF textsize = MeasureString(g, text, this.CommandNameFont);
 										namesize.Width = Math.Max(namesize.Width, textsize.Width);
 										namesize.Height += textsize.Height;
-										m = band.Value;
+										min = band.Value;
 									}
 								}
 								// Only the first Bands child is measured; DrawControlAxis likewise
@@ -325,10 +325,10 @@ namespace WelraVex
 							{
 								// The label is measured as DrawControlAxis draws it, with " (".
 								namesize = g.MeasureString(name + " (" + directional.Sensitivity.ToString(CultureInfo.CurrentCulture) + ")", this.ControlNameFont);
-								string text1 = " = " + helper.GetCommandName(directional.Up);
-								string text2 = " = " + helper.GetCommandName(directional.Down);
-								SizeF upsize = this.MeasureDirectionalAxis(g, text1, Resource.IncrementImage);
-								SizeF downsize = this.MeasureDirectionalAxis(g, text2, Resource.DecrementImage);
+								string upText = " = " + helper.GetCommandName(directional.Up);
+								string downText = " = " + helper.GetCommandName(directional.Down);
+								SizeF upsize = this.MeasureDirectionalAxis(g, upText, Resource.IncrementImage);
+								SizeF downsize = this.MeasureDirectionalAxis(g, downText, Resource.DecrementImage);
 								namesize.Width = Math.Max(Math.Max(namesize.Width, downsize.Width), upsize.Width);
 								namesize.Height += (upsize.Height + downsize.Height);
 								break;
@@ -457,7 +457,7 @@ namespace WelraVex
 		internal SizeF MeasureDirectionalAxis(Graphics g, string cmd, Image image)
 		{
 			SizeF cmdsize = MeasureString(g, cmd, this.CommandNameFont);
-			cmdsize.Width = cmdsize.Width + (float) image.Size.Width;
+			cmdsize.Width = cmdsize.Width + image.Size.Width;
 			return cmdsize;
 		}
 
@@ -628,8 +628,8 @@ namespace WelraVex
 				this.m_brush_commandname.Dispose();
 			if (this.m_brush_controlname != null)
 				this.m_brush_controlname.Dispose();
-			if (this.m_brush_controlname2 != null)
-				this.m_brush_controlname2.Dispose();
+			if (this.m_brush_controlname_unassigned != null)
+				this.m_brush_controlname_unassigned.Dispose();
 			if (this.m_brush_shiftbackground != null)
 				this.m_brush_shiftbackground.Dispose();
 			if (this.m_brush_shiftname != null)
@@ -679,7 +679,7 @@ namespace WelraVex
 		private Brush m_brush_shiftname = new SolidBrush(Color.White);
 		private Brush m_brush_background = new SolidBrush(Color.Gray);
 		private Brush m_brush_controlname = new SolidBrush(Color.Black);
-		private Brush m_brush_controlname2 = new SolidBrush(Color.Gray);
+		private Brush m_brush_controlname_unassigned = new SolidBrush(Color.Gray);
 		private Brush m_brush_shiftbackground = new SolidBrush(Color.LightGray);
 		private Brush m_brush_commandname = new SolidBrush(Color.Black);
 		private Pen m_pen_header = new Pen(Color.Black, 1f);
